@@ -49,7 +49,7 @@ namespace BrineRel.Tests
         }
     }
 
-    public class JobTests : IClassFixture<StandIn>
+    public class JobTests : IClassFixture<StandIn>, IDisposable
     {
         static readonly string Control = Path.Combine(StandIn.Templates, "sample-control.xml");
         static readonly string Data = Path.Combine(StandIn.Templates, "sample-data.xml");
@@ -60,6 +60,11 @@ namespace BrineRel.Tests
         public JobTests()
         {
             Directory.CreateDirectory(_folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
         }
 
         static int RunProgram(params string[] inArgs)
