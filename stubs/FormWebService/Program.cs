@@ -61,14 +61,22 @@ namespace BrineRel.Stubs
                 file => (string)XDocument.Load(file).Root.Attribute("targetNamespace"));
         }
 
-        public string GetFormSchema(string inFormNamespace)
+        /// <summary>
+        /// The template file whose targetNamespace is inFormNamespace; a fault when there is none.
+        /// </summary>
+        static string TemplateFile(string inFormNamespace)
         {
             string file;
             if (inFormNamespace == null || !Templates().TryGetValue(inFormNamespace, out file))
             {
                 throw new FaultException("No form template for namespace " + inFormNamespace);
             }
-            return File.ReadAllText(file);
+            return file;
+        }
+
+        public string GetFormSchema(string inFormNamespace)
+        {
+            return File.ReadAllText(TemplateFile(inFormNamespace));
         }
 
         public Dictionary<string, string> GetAllFormTemplatesForSite()
@@ -81,14 +89,8 @@ namespace BrineRel.Stubs
             XDocument command = Parse(inCommandXml, "control");
             XDocument data = Parse(inXmlFormData, "data");
             string formNamespace = data.Root.Name.NamespaceName;
-            string file;
-            if (!Templates().TryGetValue(formNamespace, out file))
-            {
-                throw new FaultException("No form template for namespace " + formNamespace);
-            }
-
             XmlSchemaSet schemas = new XmlSchemaSet();
-            schemas.Add(formNamespace, file);
+            schemas.Add(formNamespace, TemplateFile(formNamespace));
             List<string> errors = new List<string>();
             data.Validate(schemas, (sender, e) => errors.Add(e.Message));
 

@@ -18,13 +18,15 @@ namespace BrineRel.Tests
             return AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "ZALRAVIOESConsoleDemo.Tests"), inProjectFolder);
         }
 
-        public static readonly string Templates = Path.Combine(Output(Path.Combine("stubs", "FormWebService")), "templates");
+        static readonly string StubOutput = Output(Path.Combine("stubs", "FormWebService"));
+
+        public static readonly string Templates = Path.Combine(StubOutput, "templates");
 
         readonly Process _process;
 
         public StandIn()
         {
-            _process = Mono(Path.Combine(Output(Path.Combine("stubs", "FormWebService")), "FormWebService.exe"));
+            _process = Mono(Path.Combine(StubOutput, "FormWebService.exe"));
             if (_process.StandardOutput.ReadLine() == null)
             {
                 throw new InvalidOperationException("The stand-in did not start: " + _process.StandardError.ReadToEnd());
