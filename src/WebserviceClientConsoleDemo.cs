@@ -178,18 +178,18 @@ namespace BrineRel
         {
             try
             {
-                using (FileStream ctrlFileStream = inXmlFile.OpenRead())
+                using (FileStream xmlFileStream = inXmlFile.OpenRead())
                 {
-                    using (StreamReader ctrlFileReader = new StreamReader(ctrlFileStream))
+                    using (StreamReader xmlFileReader = new StreamReader(xmlFileStream))
                     {
                         //  important to read the file from beginning
-                        ctrlFileReader.BaseStream.Seek(0, SeekOrigin.Begin);
+                        xmlFileReader.BaseStream.Seek(0, SeekOrigin.Begin);
                         // Peek returns -1 at end of stream, so an empty file yields an empty
                         // string that is still sent.
-                        while (ctrlFileReader.Peek() > -1)
+                        while (xmlFileReader.Peek() > -1)
                         {
                             //  important to remove CR LF form the flow
-                            inoutStringBuilder.Append(ctrlFileReader.ReadLine());
+                            inoutStringBuilder.Append(xmlFileReader.ReadLine());
                         }
                     }
                 }
