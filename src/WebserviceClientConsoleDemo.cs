@@ -40,12 +40,12 @@ namespace BrineRel
                 string ctrlXmlFile = args[2];
                 string dataXmlFile = args[3];
                 string responseXmlFile = args[4];
-                string serviceAddress = string.Empty;
+                string systemName = string.Empty;
                 if (args.Length == 6)
                 {
                     // Compared case-sensitively below, so "Live" or "TEST" is rejected as an
                     // unknown system rather than mapped.
-                    serviceAddress = args[5];      // value is live or test
+                    systemName = args[5];      // value is live or test
                 }
                 
                 StringBuilder ctrlXmlString = new StringBuilder();
@@ -70,7 +70,7 @@ namespace BrineRel
                         ReadFileContent(ref dataXmlString, dataXmlFileInfo);
                         // A missing or empty sixth argument defaults to the test system, never to
                         // live.
-                        if (string.IsNullOrEmpty(serviceAddress) || serviceAddress.Equals("test"))
+                        if (string.IsNullOrEmpty(systemName) || systemName.Equals("test"))
                         {
                             // The parameterless constructor takes the endpoint from the
                             // application configuration, so each system needs its own endpoint
@@ -87,7 +87,7 @@ namespace BrineRel
                                 _logger.Debug("(test) web service method: processform called");
                             }
                         }
-                        else if(serviceAddress.Equals("live"))
+                        else if(systemName.Equals("live"))
                         {
                             using (ZALRAVIOLivesystem.FormWebServiceClient myWebSrv = new ZALRAVIOLivesystem.FormWebServiceClient())
                             {
